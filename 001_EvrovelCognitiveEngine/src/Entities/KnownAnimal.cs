@@ -1,0 +1,10 @@
+namespace Evrovel.CognitiveEngine.Entities
+{
+    /// <summary>
+    /// Stands for service entities of type Animal.
+    /// </summary>
+    [EntityType("Animal")]
+    public class KnownAnimal : KnownEntity
+    {
+    }
+}

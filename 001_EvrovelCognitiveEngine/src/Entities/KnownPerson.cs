@@ -1,0 +1,10 @@
+namespace Evrovel.CognitiveEngine.Entities
+{
+    /// <summary>
+    /// Stands for service entities of type Person.
+    /// </summary>
+    [EntityType("Person")]
+    public class KnownPerson : KnownEntity
+    {
+    }
+}

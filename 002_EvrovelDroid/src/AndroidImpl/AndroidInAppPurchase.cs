@@ -1,0 +1,48 @@
+using Android.BillingClient.Api;
+using Plugin.InAppBilling.Abstractions;
+using System;
+
+namespace Evrovel.Droid.AndroidImpl
+{
+    public class AndroidInAppPurchase : InAppBillingPurchase
+    {
+        public AndroidInAppPurchase(Purchase androidPurchase)
+        {
+            if (androidPurchase == null)
+            {
+                throw new ArgumentNullException(nameof(androidPurchase));
+            }
+
+            var epochInMs = new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
+            TransactionDateUtc = epochInMs + TimeSpan.FromMilliseconds(androidPurchase.PurchaseTime);
+            TransactionId = androidPurchase.OrderId;
+            ProductId = androidPurchase.Sku;
+            AutoRenewing = androidPurchase.IsAutoRenewing;
+            State = GetPurchaseState(androidPurchase);
+        }
+
+        public void Update(Purchase androidPurchase)
+        {
+            var epochInMs = new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
+            var transactionDate = epochInMs + TimeSpan.FromMilliseconds(androidPurchase.PurchaseTime);
+            if (TransactionDateUtc < transactionDate)
+            {
+                TransactionDateUtc = transactionDate;
+                State = GetPurchaseState(androidPurchase);
+            }
+        }
+
+        private static PurchaseState GetPurchaseState(Purchase androidPurchase)
+        {
+            switch (androidPurchase.PurchaseState)
+            {
+                case Android.BillingClient.Api.PurchaseState.Purchased:
+                    return PurchaseState.Purchased;
+                case Android.BillingClient.Api.PurchaseState.Pending:
+                    return PurchaseState.Failed;
+                default:
+                    return PurchaseState.Unknown;
+            }
+        }
+    }
+}
