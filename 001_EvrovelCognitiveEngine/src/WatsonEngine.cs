@@ -27,11 +27,11 @@ namespace Evrovel.CognitiveEngine
         {
             // The authenticator exchanges the API key for IAM tokens when requests are made, so a
             // bad key only fails at the first Analyze call.
-            var authenticator = new IamAuthenticator("YOUR_IBM_CLOUD_API_KEY");
+            var authenticator = new IamAuthenticator("YOUR_IBM_CLOUD_API_KEY", Environment.GetEnvironmentVariable("NATURAL_LANGUAGE_UNDERSTANDING_AUTH_URL"));
             // The version date fixes which API behaviour the service applies. Changing it can
             // change response shapes that the RawData mappers rely on.
             _watsonNlu = new NaturalLanguageUnderstandingService("2020-08-01", authenticator);
-            _watsonNlu.SetServiceUrl("https://api.eu-gb.natural-language-understanding.watson.cloud.ibm.com");
+            _watsonNlu.SetServiceUrl(Environment.GetEnvironmentVariable("NATURAL_LANGUAGE_UNDERSTANDING_URL") ?? "https://api.eu-gb.natural-language-understanding.watson.cloud.ibm.com");
             // This header is sent with requests from this client, asking the service not to keep
             // submitted entries for its own learning.
             _watsonNlu.WithHeader("X-Watson-Learning-Opt-Out", "true");
