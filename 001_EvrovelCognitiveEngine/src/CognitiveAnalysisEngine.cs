@@ -9,12 +9,36 @@ namespace Evrovel.CognitiveEngine
     /// </summary>
     public class CognitiveAnalysisEngine
     {
+        /// <summary>
+        /// Entities and relations below this Confidence, on the same 0..100 scale, are skipped.
+        /// </summary>
+        public const int EntityConfidenceThreshold = 50;
+
+        /// <summary>
+        /// Relations below this Confidence, on the same 0..100 scale, make no assertion.
+        /// </summary>
+        public const int AssertionConfidenceThreshold = 50;
+
         private readonly WatsonEngine _watsonEngine;
+        private readonly EntityDetector _entityDetector;
+        private readonly AssertionDetector _assertionDetector;
 
         public CognitiveAnalysisEngine(ILogger logger)
         {
             Logger.Initialize(logger);
             _watsonEngine = new WatsonEngine();
+            _entityDetector = new EntityDetector(EntityConfidenceThreshold);
+            _assertionDetector = new AssertionDetector(AssertionConfidenceThreshold);
+        }
+
+        /// <summary>
+        /// Fills MentionedEntities of a session that Analyze returned or that was read back from
+        /// JSON, then adds the assertions that its relations make about them.
+        /// </summary>
+        public void DetectEntitiesAndAssertions(ClientSession sessionNotes)
+        {
+            _entityDetector.DetectEntities(sessionNotes);
+            _assertionDetector.DetectRelationships(sessionNotes);
         }
 
         public ClientSession Analyze(

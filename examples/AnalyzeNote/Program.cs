@@ -6,7 +6,8 @@ namespace Evrovel.Examples.AnalyzeNote
 {
     /// <summary>
     /// Does what a caller of the library does: analyses a note (the arguments, or standard input)
-    /// with every feature on and prints the session as JSON.
+    /// with every feature on, prints the session as JSON, then the entities it mentions and the
+    /// titles of their assertions.
     /// </summary>
     public static class Program
     {
@@ -23,6 +24,16 @@ namespace Evrovel.Examples.AnalyzeNote
             }
 
             Console.WriteLine(JsonConvert.SerializeObject(session, Formatting.Indented));
+
+            engine.DetectEntitiesAndAssertions(session);
+            foreach (var entity in session.MentionedEntities)
+            {
+                Console.WriteLine(entity);
+                foreach (var assertion in entity.Assertions)
+                {
+                    Console.WriteLine("  " + assertion.Title);
+                }
+            }
             return 0;
         }
 

@@ -28,6 +28,7 @@ namespace Evrovel.Stubs.WatsonService
             ("ownerOf", new Regex($@"(?<a>{Name}) (?:owns|own|owned|has|have|had|drives|drive) an? (?:new |old )?(?<b>[A-Za-z]+)"), false),
             ("residesIn", new Regex($@"(?<a>{Name}) (?:lives|live|lived) in (?<b>{Name})"), false),
             ("diedOf", new Regex($@"(?<a>{Name}) died (?:of|from) (?<b>(?:(?:an?|the|his|her) )?[A-Za-z]+)"), true),
+            ("hasAttribute", new Regex($@"(?<a>{Name}) (?:has|have|had|suffers from) (?<b>[a-z]+)"), false),
             ("affectedBy", new Regex($@"(?<a>{Name}) (?:was|were|got|has been) (?<b>arrested|jailed|detained)"), false),
         };
 

@@ -14,7 +14,7 @@ namespace Evrovel.CognitiveEngine.Entities
     /// </summary>
     public abstract class KnownEntity
     {
-        private readonly static List<string> _typeNames;
+        private readonly List<string> _typeNames = new List<string>();
 
         private List<EmotionData> _emotionalHistory = new List<EmotionData>();
         private List<Assertion> _assertions = new List<Assertion>();
@@ -36,19 +36,17 @@ namespace Evrovel.CognitiveEngine.Entities
         public Assertion[] Assertions { get => _assertions.ToArray(); set => _assertions = new List<Assertion>(value); }
 
         /// <summary>
-        /// Runs once for this type. It gathers the type names that IsMatch compares against, plus
-        /// the class name itself.
+        /// Gathers the type names that IsMatch compares against: the EntityType attributes of the
+        /// instance's own class and of the classes it derives from, plus their class names, so that
+        /// Myself answers to "Person" through KnownPerson.
         /// </summary>
-        static KnownEntity()
+        protected KnownEntity()
         {
-            var thisType = MethodBase.GetCurrentMethod().DeclaringType;
-
-            _typeNames = thisType.CustomAttributes
-                .OfType<EntityTypeAttribute>()
-                .Select(t => t.EntityType)
-                .ToList();
-
-            _typeNames.Add(thisType.Name);
+            for (var thisType = GetType(); thisType != typeof(KnownEntity); thisType = thisType.BaseType)
+            {
+                _typeNames.AddRange(thisType.GetCustomAttributes<EntityTypeAttribute>(false).Select(t => t.EntityType));
+                _typeNames.Add(thisType.Name);
+            }
         }
 
         /// <summary>
@@ -89,7 +87,7 @@ namespace Evrovel.CognitiveEngine.Entities
 
             foreach (var typeName in _typeNames)
             {
-                if (!string.Equals(entityType, typeName, StringComparison.CurrentCultureIgnoreCase))
+                if (string.Equals(entityType, typeName, StringComparison.CurrentCultureIgnoreCase))
                 {
                     return true;
                 }
