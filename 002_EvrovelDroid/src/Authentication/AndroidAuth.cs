@@ -4,10 +4,8 @@ using System.Net;
 using System.Threading.Tasks;
 using Android.App;
 using Android.Content;
-using Android.Gms.Extensions;
 using Android.OS;
 using Android.Runtime;
-using Android.Util;
 using Android.Widget;
 using Firebase;
 using Firebase.Auth;
@@ -15,12 +13,9 @@ using Evrovel.Droid.Authentication;
 using Evrovel.Droid.AndroidImpl;
 using Evrovel.Framework;
 using Java.Lang;
-using Javax.Crypto;
-using Javax.Crypto.Spec;
 using Xamarin.Auth;
 using Xamarin.Essentials;
 using Xamarin.Forms;
-using Application = Android.App.Application;
 using Exception = System.Exception;
 
 namespace Evrovel.Droid.Authentication
