@@ -130,6 +130,7 @@ namespace Android.Media
         private int _position;
         private readonly Stopwatch _playing = new Stopwatch();
         private Timer _end;
+        private int _started;
 
         public class ErrorEventArgs : EventArgs
         {
@@ -173,7 +174,8 @@ namespace Android.Media
             }
             _playing.Restart();
             _end?.Dispose();
-            _end = new Timer(_ => Host.Post(OnEnd), null, _duration - _position, Timeout.Infinite);
+            var started = ++_started;
+            _end = new Timer(_ => Host.Post(() => OnEnd(started)), null, _duration - _position, Timeout.Infinite);
         }
 
         public void Pause()
@@ -207,13 +209,17 @@ namespace Android.Media
             _duration = -1;
         }
 
-        private void OnEnd()
+        /// <summary>
+        /// Ends the playing started then, unless it was paused or started again since.
+        /// </summary>
+        private void OnEnd(int started)
         {
-            if (!IsPlaying || CurrentPosition < _duration)
+            if (!IsPlaying || started != _started)
             {
                 return;
             }
             Pause();
+            _position = _duration;
             Completion?.Invoke(this, EventArgs.Empty);
         }
     }
