@@ -190,15 +190,7 @@ namespace Evrovel.Stubs.WatsonService
                     {
                         answer["mentions"] = e.Mentions.Select(m => new { text = m.Text, location = new[] { m.Start, m.End }, confidence = e.Confidence });
                     }
-                    if ((bool?)options["emotion"] ?? false)
-                    {
-                        answer["emotion"] = EmotionOf(words);
-                    }
-                    if ((bool?)options["sentiment"] ?? false)
-                    {
-                        answer["sentiment"] = SentimentOf(words);
-                    }
-                    return answer;
+                    return AddScores(answer, options, words);
                 });
         }
 
@@ -287,15 +279,7 @@ namespace Evrovel.Stubs.WatsonService
                         ["relevance"] = Relevance(k.Count(), mostUses),
                         ["count"] = k.Count(),
                     };
-                    if ((bool?)options["emotion"] ?? false)
-                    {
-                        answer["emotion"] = EmotionOf(words);
-                    }
-                    if ((bool?)options["sentiment"] ?? false)
-                    {
-                        answer["sentiment"] = SentimentOf(words);
-                    }
-                    return answer;
+                    return AddScores(answer, options, words);
                 });
         }
 
@@ -468,9 +452,7 @@ namespace Evrovel.Stubs.WatsonService
         /// </summary>
         private static Dictionary<string, double> EmotionOf(IEnumerable<Span> words)
         {
-            var hits = words.Select(w => Lexicon.Emotions.TryGetValue(w.Text.ToLowerInvariant(), out var e) ? e : null)
-                .Where(e => e != null)
-                .ToList();
+            var hits = EmotionsOf(words);
             return Lexicon.EmotionNames.ToDictionary(e => e, e => Math.Round((hits.Count(h => h == e) + 0.05) / (hits.Count + 0.25), 3));
         }
 
@@ -479,12 +461,32 @@ namespace Evrovel.Stubs.WatsonService
         /// </summary>
         private static object SentimentOf(IEnumerable<Span> words)
         {
-            var hits = words.Select(w => Lexicon.Emotions.TryGetValue(w.Text.ToLowerInvariant(), out var e) ? e : null)
-                .Where(e => e != null)
-                .ToList();
+            var hits = EmotionsOf(words);
             var positive = hits.Count(h => h == "joy");
             var score = Math.Round((positive - (hits.Count - positive)) / (hits.Count + 1.0), 3);
             return new { score, label = score > 0.05 ? "positive" : score < -0.05 ? "negative" : "neutral" };
+        }
+
+        /// <summary>
+        /// The emotion of each emotion word among the words.
+        /// </summary>
+        private static List<string> EmotionsOf(IEnumerable<Span> words) =>
+            words.Select(w => Lexicon.Emotions.TryGetValue(w.Text.ToLowerInvariant(), out var e) ? e : null).Where(e => e != null).ToList();
+
+        /// <summary>
+        /// Adds the emotion and the sentiment of the words, where the options ask for them.
+        /// </summary>
+        private static Dictionary<string, object> AddScores(Dictionary<string, object> answer, JObject options, IEnumerable<Span> words)
+        {
+            if ((bool?)options["emotion"] ?? false)
+            {
+                answer["emotion"] = EmotionOf(words);
+            }
+            if ((bool?)options["sentiment"] ?? false)
+            {
+                answer["sentiment"] = SentimentOf(words);
+            }
+            return answer;
         }
 
         private static double Relevance(int count, int most) => Math.Round(0.4 + 0.6 * count / most, 3);
