@@ -110,8 +110,6 @@ namespace Android.Content
         public const string CategoryDefault = "android.intent.category.DEFAULT";
         public const string CategoryBrowsable = "android.intent.category.BROWSABLE";
 
-        private readonly List<string> _categories = new List<string>();
-
         public Intent()
         {
         }
@@ -131,7 +129,6 @@ namespace Android.Content
         public Android.Net.Uri Data { get; set; }
         public string Type { get; private set; }
         public ActivityFlags Flags { get; private set; }
-        public IList<string> Categories => _categories.AsReadOnly();
 
         /// <summary>
         /// The activity class an explicit Intent names.
@@ -163,12 +160,6 @@ namespace Android.Content
         public Intent SetFlags(ActivityFlags flags)
         {
             Flags = flags;
-            return this;
-        }
-
-        public Intent AddCategory(string category)
-        {
-            _categories.Add(category);
             return this;
         }
 

@@ -17,8 +17,6 @@ namespace Android.Graphics
         public enum CompressFormat
         {
             Jpeg,
-            Png,
-            Webp,
         }
 
         public int Width => _bitmap.Width;
@@ -27,11 +25,7 @@ namespace Android.Graphics
         public static Bitmap CreateScaledBitmap(Bitmap src, int dstWidth, int dstHeight, bool filter) =>
             new Bitmap(src._bitmap.Resize(new SKImageInfo(dstWidth, dstHeight), filter ? new SKSamplingOptions(SKFilterMode.Linear) : SKSamplingOptions.Default));
 
-        public bool Compress(CompressFormat format, int quality, Stream stream)
-        {
-            var encoded = format == CompressFormat.Png ? SKEncodedImageFormat.Png : format == CompressFormat.Webp ? SKEncodedImageFormat.Webp : SKEncodedImageFormat.Jpeg;
-            return _bitmap.Encode(stream, encoded, quality);
-        }
+        public bool Compress(CompressFormat format, int quality, Stream stream) => _bitmap.Encode(stream, SKEncodedImageFormat.Jpeg, quality);
     }
 
     public static class BitmapFactory

@@ -252,9 +252,7 @@ namespace AndroidHost
             var authenticator = CloseBrowserPage();
             if (authenticator.IsUsingNativeUI)
             {
-                var intent = new Intent(Intent.ActionView, Android.Net.Uri.Parse(address));
-                intent.AddCategory(Intent.CategoryBrowsable);
-                Run(() => StartActivity(intent));
+                Run(() => StartActivity(new Intent(Intent.ActionView, Android.Net.Uri.Parse(address))));
             }
             else
             {

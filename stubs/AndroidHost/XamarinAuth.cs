@@ -10,13 +10,11 @@ namespace Xamarin.Auth
 {
     public class Account
     {
-        public Account(string username, IDictionary<string, string> properties)
+        public Account(IDictionary<string, string> properties)
         {
-            Username = username;
             Properties = new Dictionary<string, string>(properties);
         }
 
-        public string Username { get; }
         public Dictionary<string, string> Properties { get; }
     }
 
@@ -106,7 +104,7 @@ namespace Xamarin.Auth
             }
             else if (fields.ContainsKey("access_token"))
             {
-                Completed?.Invoke(this, new AuthenticatorCompletedEventArgs(new Account(null, fields)));
+                Completed?.Invoke(this, new AuthenticatorCompletedEventArgs(new Account(fields)));
             }
         }
 

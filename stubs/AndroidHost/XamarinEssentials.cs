@@ -8,8 +8,6 @@ namespace Xamarin.Essentials
 {
     public static class MainThread
     {
-        public static bool IsMainThread => Host.IsMainThread;
-
         /// <summary>
         /// On the main thread the work runs at once; elsewhere it is queued there.
         /// </summary>

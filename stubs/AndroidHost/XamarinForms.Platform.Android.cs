@@ -28,8 +28,6 @@ namespace Xamarin.Forms
 
     public static class Forms
     {
-        public static bool IsInitialized { get; private set; }
-
         /// <summary>
         /// Gives Xamarin.Forms its platform services and registers the [assembly: ExportRenderer]
         /// renderers and the [assembly: Dependency] services of the loaded assemblies.
@@ -38,7 +36,6 @@ namespace Xamarin.Forms
         {
             Device.PlatformServices = new AndroidPlatformServices();
             Registrar.RegisterAll(new[] { typeof(ExportRendererAttribute) });
-            IsInitialized = true;
         }
 
         /// <summary>
