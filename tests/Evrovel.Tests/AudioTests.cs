@@ -31,7 +31,7 @@ namespace Evrovel.Tests
             recorder.RecordingStateChanged += (s, e) => changes++;
             var path = NewPath();
 
-            Assert.True(await recorder.RequestPermissions());
+            Assert.True(await recorder.RequestPermissions().Within());
             Assert.Equal(AudioResults.Recording, await recorder.Record(path));
             Assert.Equal(RecordingStatus.Recording, recorder.RecordingState);
             Assert.True(MainActivity.Instance.Window.Attributes.Flags.HasFlag(WindowManagerFlags.KeepScreenOn));
@@ -89,11 +89,11 @@ namespace Evrovel.Tests
         public async Task RecorderAndPlayerRefuseWhatTheyCannotDo()
         {
             var recorder = LaunchRecorder(Permission.Denied);
-            Assert.False(await recorder.RequestPermissions());
+            Assert.False(await recorder.RequestPermissions().Within());
             Assert.Equal(AudioResults.PermissionDenied, await recorder.Record(NewPath()));
 
             recorder = LaunchRecorder(Permission.Granted);
-            Assert.True(await recorder.RequestPermissions());
+            Assert.True(await recorder.RequestPermissions().Within());
             var existing = NewPath();
             File.WriteAllBytes(existing, new byte[0]);
             await Assert.ThrowsAsync<IOException>(() => recorder.Record(existing));

@@ -27,7 +27,7 @@ namespace Evrovel.Tests
             Assert.Equal(Intent.ActionChooser, intent.Action);
             Assert.Equal("image/*", intent.Target.Type);
             Host.AnswerPendingRequest(Result.Ok, new Intent { Data = Android.Net.Uri.Parse("file://" + path) });
-            using (var picked = await picking)
+            using (var picked = await picking.Within())
             using (var copy = new MemoryStream())
             {
                 picked.CopyTo(copy);
@@ -36,7 +36,7 @@ namespace Evrovel.Tests
 
             var cancelled = picker.GetImageStreamAsync();
             Host.AnswerPendingRequest(Result.Canceled);
-            Assert.Null(await cancelled);
+            Assert.Null(await cancelled.Within());
             File.Delete(path);
         }
 

@@ -106,7 +106,7 @@ namespace Evrovel.Tests
             var facebook = identity.LoginWithFacebook();
             Assert.StartsWith("https://m.facebook.com/dialog/oauth/?client_id=", Host.BrowserPage);
             Host.BrowserNavigatedTo("https://www.facebook.com/connect/login_success.html#access_token=fb-" + Guid.NewGuid());
-            var facebookUser = await facebook;
+            var facebookUser = await facebook.Within();
             Assert.True(facebookUser.Success);
             Assert.True(facebookUser.IsNewUser);
             Assert.Equal("facebook.com", identity.IdentityProvider);
@@ -119,7 +119,7 @@ namespace Evrovel.Tests
                 var google = identity.LoginWithGoogle();
                 Assert.StartsWith("https://accounts.google.com/o/oauth2/v2/auth?client_id=", Host.BrowserPage);
                 Host.BrowserNavigatedTo($"co.evrovel.mobile:/oauth2redirect#access_token=at&id_token={googleToken}");
-                var googleUser = await google;
+                var googleUser = await google.Within();
                 Assert.True(googleUser.Success);
                 Assert.Equal(time == 0, googleUser.IsNewUser);
             }
@@ -131,10 +131,10 @@ namespace Evrovel.Tests
 
             var closed = identity.LoginWithGoogle();
             Host.CloseBrowser();
-            Assert.False((await closed).Success);
+            Assert.False((await closed.Within()).Success);
             var refused = identity.LoginWithFacebook();
             Host.BrowserNavigatedTo("https://www.facebook.com/connect/login_success.html?error=access_denied");
-            Assert.Equal("Could not log in at this time.", (await refused).FailureMessage);
+            Assert.Equal("Could not log in at this time.", (await refused.Within()).FailureMessage);
         }
 
         [Fact]

@@ -54,11 +54,11 @@ namespace Evrovel.Tests
             var historyChanged = new TaskCompletionSource<bool>();
             store.PurchaseHistoryChanged += (s, e) => historyChanged.TrySetResult(true);
 
-            Assert.True((await store.PurchaseAsync(product)).PurchaseCancelled);
+            Assert.True((await store.PurchaseAsync(product).Within()).PurchaseCancelled);
             Assert.DoesNotContain(store.PurchaseHistory, p => p.ProductId == product.ProductId);
 
             Host.StoreSheetAnswer = BillingResponseCode.Ok;
-            Assert.Same(PurchaseResult.Success, await store.PurchaseAsync(product));
+            Assert.Same(PurchaseResult.Success, await store.PurchaseAsync(product).Within());
             await historyChanged.Task.WaitAsync(TimeSpan.FromSeconds(5));
             var purchase = Assert.Single(store.PurchaseHistory, p => p.ProductId == product.ProductId);
             Assert.Equal(InAppBillingPurchase.PurchaseState.Purchased, purchase.State);
@@ -67,8 +67,8 @@ namespace Evrovel.Tests
 
             Task<PurchaseResult> first = null, second = null;
             Host.Run(() => (first, second) = (store.PurchaseAsync(product), store.PurchaseAsync(product)));
-            Assert.Equal("Purchase is already in progress; please try again later.", (await second).DisplayError);
-            Assert.True((await first).PurchaseCancelled);
+            Assert.Equal("Purchase is already in progress; please try again later.", (await second.Within()).DisplayError);
+            Assert.True((await first.Within()).PurchaseCancelled);
         }
 
         [Fact]
@@ -89,7 +89,7 @@ namespace Evrovel.Tests
             foreach (var (answer, error) in answers)
             {
                 Host.StoreSheetAnswer = answer;
-                var result = await store.PurchaseAsync(product);
+                var result = await store.PurchaseAsync(product).Within();
                 Assert.Equal(error, result.DisplayError);
                 Assert.Equal(answer == BillingResponseCode.UserCancelled, result.PurchaseCancelled);
             }
