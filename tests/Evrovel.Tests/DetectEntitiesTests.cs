@@ -34,6 +34,7 @@ namespace Evrovel.Tests
             Assert.Equal(new[] { "Anna is my Parent", "Being dead was discussed, due to cancer", "I have a pet Rex",
                 "I have a Toyota", "I was arrested" }, Titles(session, "Tom"));
             Assert.Equal(new[] { "I am owned by Tom" }, Titles(session, "Toyota"));
+            Assert.All(session.MentionedEntities.SelectMany(e => e.Assertions), a => Assert.NotEmpty(a.Citings));
             var married = session.MentionedEntities[0].Assertions.OfType<MarriedRelation>().Single();
             Assert.Equal(new[] { "I am married to Anna." }, married.Citings);
         }
