@@ -66,15 +66,7 @@ namespace AndroidHost
         /// <summary>
         /// Runs the work on the main thread and waits for it; on the main thread it runs at once.
         /// </summary>
-        public static void Run(Action work)
-        {
-            if (IsMainThread)
-            {
-                work();
-                return;
-            }
-            RunAsync(() => { work(); return Task.CompletedTask; }).GetAwaiter().GetResult();
-        }
+        public static void Run(Action work) => RunAsync(() => { work(); return Task.CompletedTask; }).GetAwaiter().GetResult();
 
         /// <summary>
         /// Starts the work on the main thread; the task ends when the work's own task does.
