@@ -124,7 +124,7 @@ namespace Evrovel.Stubs.WatsonService
                 {
                     AddMention("Person", "\0writer", word, 0.95);
                 }
-                else if (char.IsUpper(word.Text[0]) && !Lexicon.StopWords.Contains(lower))
+                else if (IsNamePart(word))
                 {
                     var end = i;
                     while (end + 1 < Words.Count && IsNamePart(Words[end + 1]) && Words[end + 1].Start == Words[end].End + 1)
