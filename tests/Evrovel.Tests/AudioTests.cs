@@ -82,7 +82,7 @@ namespace Evrovel.Tests
             var played = Stopwatch.StartNew();
             await player.Play();
             Assert.True(player.IsPlaying);
-            Assert.True(await ended.Task.WaitAsync(TimeSpan.FromSeconds(5)));
+            Assert.True(await ended.Task.Within());
             var updates = Volatile.Read(ref meterings);
             played.Stop();
             Assert.False(player.IsPlaying);

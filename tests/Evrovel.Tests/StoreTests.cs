@@ -59,7 +59,7 @@ namespace Evrovel.Tests
 
             Host.StoreSheetAnswer = BillingResponseCode.Ok;
             Assert.Same(PurchaseResult.Success, await store.PurchaseAsync(product).Within());
-            await historyChanged.Task.WaitAsync(TimeSpan.FromSeconds(5));
+            await historyChanged.Task.Within();
             var purchase = Assert.Single(store.PurchaseHistory, p => p.ProductId == product.ProductId);
             Assert.Equal(InAppBillingPurchase.PurchaseState.Purchased, purchase.State);
             var held = BillingClient.NewBuilder(MainActivity.Instance).Build().QueryPurchases(BillingClient.SkuType.Subs).PurchasesList;
