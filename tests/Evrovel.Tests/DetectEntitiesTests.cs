@@ -31,8 +31,8 @@ namespace Evrovel.Tests
             Assert.Equal(new[] { "I am married to Anna", "I have lived in Paris" }, Titles(session, "Me"));
             Assert.Equal(new[] { "Being dead was discussed, reason: an accident", "I am married to Me",
                 "I have a health condition called diabetes", "Tom is my Child" }, Titles(session, "Anna"));
-            Assert.Equal(new[] { "Anna is my Parent", "Being dead was discussed, due to cancer", "I have a pet Rex",
-                "I have a Toyota", "I was arrested" }, Titles(session, "Tom"));
+            Assert.Equal(new[] { "Anna is my Parent", "Being dead was discussed, due to cancer", "I have a health condition called cancer",
+                "I have a pet Rex", "I have a Toyota", "I was arrested" }, Titles(session, "Tom"));
             Assert.Equal(new[] { "I am owned by Tom" }, Titles(session, "Toyota"));
             Assert.All(session.MentionedEntities.SelectMany(e => e.Assertions), a => Assert.NotEmpty(a.Citings));
             var married = session.MentionedEntities[0].Assertions.OfType<MarriedRelation>().Single();
@@ -89,6 +89,12 @@ namespace Evrovel.Tests
             Assert.Equal(new[] { "Me(Myself)", "Jordan(KnownPerson)", "Jordan(KnownLocation)" }, jordan.MentionedEntities.Select(e => e.ToString()));
             var lived = Assert.Single(jordan.MentionedEntities[1].Assertions.OfType<HasLived>());
             Assert.Same(jordan.MentionedEntities[2], lived.Target);
+
+            // A cause of death in free text names no entity; the death is still recorded.
+            var fall = Relation("diedOf", "Sam", "Person", "a fall", null);
+            fall.Arguments[1].Entities = new RelationshipEntity[0];
+            var fell = Detect(new[] { Entity("Person", "Sam") }, fall);
+            Assert.Equal("Being dead was discussed, reason: a fall", Assert.Single(fell.MentionedEntities[1].Assertions).Title);
         }
     }
 }

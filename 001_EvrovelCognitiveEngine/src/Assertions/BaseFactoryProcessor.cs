@@ -47,9 +47,9 @@ namespace Evrovel.CognitiveEngine.Assertions
                 return;
             }
 
-            // Looks for an existing assertion of the same kind before creating one, so repeated
-            // mentions add citings rather than duplicate facts.
-            var founds = subject.Assertions.OfType<R>();
+            // Looks for an existing assertion of this exact kind, not a derived one, before creating
+            // one, so repeated mentions add citings rather than duplicate facts.
+            var founds = subject.Assertions.OfType<R>().Where(r => r.GetType() == typeof(R));
             if (allowNullTarget)
             {
                 founds = founds.Where(r => r.Target == null || r.Target == target);

@@ -11,7 +11,7 @@ namespace Evrovel.CognitiveEngine.Assertions
     {
         public override bool IsMatch(Relation relation)
         {
-            return relation.Arguments[1].Entities[0].EntityType == "EventCustody";
+            return relation.Arguments.ElementAtOrDefault(1)?.Entities.FirstOrDefault()?.EntityType == "EventCustody";
         }
 
         public override void ProcessRelation(Relation relation, ClientSession sessionNotes)

@@ -1,5 +1,6 @@
 using Evrovel.CognitiveEngine.Entities;
 using Evrovel.CognitiveEngine.RawData;
+using System.Linq;
 
 namespace Evrovel.CognitiveEngine.Assertions
 {
@@ -7,7 +8,7 @@ namespace Evrovel.CognitiveEngine.Assertions
     {
         /// <summary>
         /// Matches only residesIn or locatedAt relations whose first target entity is a
-        /// GeopoliticalEntity. Argument 1 must have at least one entity.
+        /// GeopoliticalEntity.
         /// </summary>
         public override bool IsMatch(Relation relation)
         {
@@ -15,7 +16,7 @@ namespace Evrovel.CognitiveEngine.Assertions
             {
                 case "residesIn":
                 case "locatedAt":
-                    switch (relation.Arguments[1].Entities[0].EntityType)
+                    switch (relation.Arguments[1].Entities.FirstOrDefault()?.EntityType)
                     {
                         case "GeopoliticalEntity":
                             return true;

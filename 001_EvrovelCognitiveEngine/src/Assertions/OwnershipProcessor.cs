@@ -1,5 +1,6 @@
 using Evrovel.CognitiveEngine.Entities;
 using Evrovel.CognitiveEngine.RawData;
+using System.Linq;
 
 namespace Evrovel.CognitiveEngine.Assertions
 {
@@ -23,7 +24,7 @@ namespace Evrovel.CognitiveEngine.Assertions
         {
             // Records both sides, the person's HaveVehicle and the vehicle's OwnedBy. Each side
             // needs both entities identified.
-            switch (relation.Arguments[1].Entities[0].EntityType)
+            switch (relation.Arguments[1].Entities.FirstOrDefault()?.EntityType)
             {
                 case "Vehicle":
                     this.CreateOrUpdateRelation<HaveVehicle, KnownPerson, KnownVehicle>(sessionNotes, relation, relation.Arguments[0], relation.Arguments[1], false);

@@ -1,5 +1,6 @@
 using Evrovel.CognitiveEngine.Entities;
 using Evrovel.CognitiveEngine.RawData;
+using System.Linq;
 
 namespace Evrovel.CognitiveEngine.Assertions
 {
@@ -13,7 +14,7 @@ namespace Evrovel.CognitiveEngine.Assertions
             switch (relation.ActionType)
             {
                 case "ownerOf":
-                    switch (relation.Arguments[1].Entities[0].EntityType)
+                    switch (relation.Arguments[1].Entities.FirstOrDefault()?.EntityType)
                     {
                         case "Animal":
                             return true;

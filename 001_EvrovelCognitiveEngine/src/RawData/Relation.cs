@@ -53,33 +53,33 @@ namespace Evrovel.CognitiveEngine.RawData
         }
 
         /// <summary>
-        /// Returns an empty string only when there are zero arguments.
+        /// Returns an empty string when there are no arguments.
         /// </summary>
         [JsonIgnore]
-        public string SourceText => (Arguments?.Length == 0) ? string.Empty : Arguments[0].Text;
+        public string SourceText => ((Arguments?.Length ?? 0) == 0) ? string.Empty : Arguments[0].Text;
 
         /// <summary>
         /// Takes the first entity of the first argument, so that argument must have at least one
         /// entity.
         /// </summary>
         [JsonIgnore]
-        public string SourceEntityName => (Arguments?.Length == 0) ? string.Empty : Arguments[0].Entities[0].Text;
+        public string SourceEntityName => ((Arguments?.Length ?? 0) == 0) ? string.Empty : Arguments[0].Entities[0].Text;
 
         [JsonIgnore]
-        public string SourceType => (Arguments.Length == 0) ? string.Empty : Arguments[0].Entities[0].EntityType;
+        public string SourceType => ((Arguments?.Length ?? 0) == 0) ? string.Empty : Arguments[0].Entities[0].EntityType;
 
         /// <summary>
         /// A target exists only when there are at least two arguments. Otherwise an empty string is
         /// returned.
         /// </summary>
         [JsonIgnore]
-        public string TargetText => (Arguments.Length < 2) ? string.Empty : Arguments[1].Text;
+        public string TargetText => ((Arguments?.Length ?? 0) < 2) ? string.Empty : Arguments[1].Text;
 
         [JsonIgnore]
-        public string TargetEntity => (Arguments.Length < 2) ? string.Empty : Arguments[1].Entities[0].Text;
+        public string TargetEntity => ((Arguments?.Length ?? 0) < 2) ? string.Empty : Arguments[1].Entities[0].Text;
 
         [JsonIgnore]
-        public string TargetType => (Arguments.Length < 2) ? string.Empty : Arguments[1].Entities[0].EntityType;
+        public string TargetType => ((Arguments?.Length ?? 0) < 2) ? string.Empty : Arguments[1].Entities[0].EntityType;
 
         /// <summary>
         /// The relation type label is used as the display text.
