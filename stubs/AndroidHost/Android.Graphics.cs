@@ -26,6 +26,11 @@ namespace Android.Graphics
             new Bitmap(src._bitmap.Resize(new SKImageInfo(dstWidth, dstHeight), filter ? new SKSamplingOptions(SKFilterMode.Linear) : SKSamplingOptions.Default));
 
         public bool Compress(CompressFormat format, int quality, Stream stream) => _bitmap.Encode(stream, SKEncodedImageFormat.Jpeg, quality);
+
+        /// <summary>
+        /// Frees the pixels; the bitmap cannot be drawn or compressed after it.
+        /// </summary>
+        public void Recycle() => _bitmap.Dispose();
     }
 
     public static class BitmapFactory

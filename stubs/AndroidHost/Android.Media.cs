@@ -94,6 +94,8 @@ namespace Android.Media
             _output = null;
         }
 
+        public void Release() => Reset();
+
         public void Reset()
         {
             _output?.Dispose();
@@ -131,6 +133,7 @@ namespace Android.Media
         private readonly Stopwatch _playing = new Stopwatch();
         private Timer _end;
         private int _started;
+        private bool _stopped;
 
         public class ErrorEventArgs : EventArgs
         {
@@ -142,10 +145,12 @@ namespace Android.Media
         public void SetDataSource(FileDescriptor fd) => _source = fd;
 
         /// <summary>
-        /// Reads the source; an empty one cannot be played.
+        /// Reads the source; an empty one cannot be played. A stopped player is playable again
+        /// after it.
         /// </summary>
         public void Prepare()
         {
+            _stopped = false;
             var stream = _source?.Stream ?? throw new IllegalStateException("No data source");
             stream.Position = 0;
             var length = stream.Length;
@@ -164,7 +169,7 @@ namespace Android.Media
 
         public void Start()
         {
-            if (_duration < 0)
+            if (_duration < 0 || _stopped)
             {
                 throw new IllegalStateException("Start called before Prepare");
             }
@@ -189,6 +194,7 @@ namespace Android.Media
         {
             Pause();
             _position = 0;
+            _stopped = true;
         }
 
         public void SeekTo(int msec)

@@ -32,6 +32,8 @@ namespace Android.Views
         {
             Attributes.Flags = (Attributes.Flags & ~mask) | (flags & mask);
         }
+
+        public void ClearFlags(WindowManagerFlags flags) => SetFlags(0, flags);
     }
 
     public class View

@@ -1,5 +1,6 @@
-// Stand-in for Firebase, Firebase.Auth and Firebase.Analytics (Xamarin.Firebase.*, not served here): accounts
-// kept in memory, and analytics written to AndroidHost.Host.AnalyticsLog. Sign-in is not rebuilt.
+// Stand-in for Firebase, Firebase.Auth and Firebase.Analytics (Xamarin.Firebase.*, not served here), and for the
+// Play services task that Firebase Auth answers with (Xamarin.GooglePlayServices.Tasks): accounts kept in memory,
+// and analytics written to AndroidHost.Host.AnalyticsLog. Sign-in is not rebuilt.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -124,6 +125,7 @@ namespace Firebase.Auth
 
         private Task<AuthResult> SignIn(Account account, bool isNew)
         {
+            account.SignedInAt = DateTimeOffset.UtcNow.ToUnixTimeSeconds();
             CurrentUser = new FirebaseUser(account);
             return Task.FromResult(new AuthResult { User = CurrentUser, AdditionalUserInfo = new AdditionalUserInfo { IsNewUser = isNew } });
         }
@@ -136,6 +138,7 @@ namespace Firebase.Auth
             public string Provider { get; set; }
             public string ProviderAccount { get; set; }
             public bool EmailVerified { get; set; }
+            public long SignedInAt { get; set; }
             public GetTokenResult Token { get; set; }
         }
     }
@@ -187,17 +190,22 @@ namespace Firebase.Auth
         }
 
         /// <summary>
-        /// The same token until it expires, an hour after it was issued.
+        /// The same token until it expires, Host.IdTokenLifetime after it was issued; a new one
+        /// comes over the network after Host.IdTokenRefreshTime.
         /// </summary>
-        public Task<Java.Lang.Object> GetIdToken(bool forceRefresh)
+        public Android.Gms.Tasks.Task GetIdToken(bool forceRefresh)
         {
             var now = DateTimeOffset.UtcNow.ToUnixTimeSeconds();
             if (forceRefresh || _account.Token == null || _account.Token.ExpirationTimestamp <= now)
             {
-                _account.Token = new GetTokenResult { Token = Guid.NewGuid().ToString("N"), AuthTimestamp = now, ExpirationTimestamp = now + 3600 };
+                var token = _account.Token = new GetTokenResult { Token = Guid.NewGuid().ToString("N"), AuthTimestamp = _account.SignedInAt,
+                    IssuedAtTimestamp = now, ExpirationTimestamp = now + (long)Host.IdTokenLifetime.TotalSeconds };
+                return new Android.Gms.Tasks.Task(Task.Delay(Host.IdTokenRefreshTime).ContinueWith(_ => (Java.Lang.Object)token));
             }
-            return Task.FromResult<Java.Lang.Object>(_account.Token);
+            return new Android.Gms.Tasks.Task(Task.FromResult<Java.Lang.Object>(_account.Token));
         }
+
+        internal void BackdateSignIn(TimeSpan age) => _account.SignedInAt -= (long)age.TotalSeconds;
 
         public void SendEmailVerification() => Host.SentMail.Add(("verification", Email));
 
@@ -229,9 +237,10 @@ namespace Firebase.Auth
         public string Token { get; internal set; }
 
         /// <summary>
-        /// Seconds since 1970, as is ExpirationTimestamp.
+        /// The time of sign-in, in seconds since 1970, as are the token's issue and expiry.
         /// </summary>
         public long AuthTimestamp { get; internal set; }
+        public long IssuedAtTimestamp { get; internal set; }
         public long ExpirationTimestamp { get; internal set; }
     }
 
@@ -275,5 +284,35 @@ namespace Firebase.Analytics
         public void SetUserProperty(string name, string value) => Host.AnalyticsLog.Add($"user property {name}={value}");
 
         public void LogEvent(string name, Bundle parameters) => Host.AnalyticsLog.Add($"event {name} {parameters}".TrimEnd());
+    }
+}
+
+namespace Android.Gms.Tasks
+{
+    /// <summary>
+    /// Work that Play services finish later: Result throws until it is complete.
+    /// </summary>
+    public class Task : Java.Lang.Object
+    {
+        internal Task(System.Threading.Tasks.Task<Java.Lang.Object> work)
+        {
+            Work = work;
+        }
+
+        internal System.Threading.Tasks.Task<Java.Lang.Object> Work { get; }
+
+        public Java.Lang.Object Result => Work.IsCompleted ? Work.Result : throw new Java.Lang.IllegalStateException("Task is not yet complete");
+    }
+}
+
+namespace Android.Gms.Extensions
+{
+    public static class TasksExtensions
+    {
+        /// <summary>
+        /// Completes with the task's result once it is complete.
+        /// </summary>
+        public static async System.Threading.Tasks.Task<TResult> AsAsync<TResult>(this Android.Gms.Tasks.Task task) where TResult : Java.Lang.Object =>
+            (TResult)await task.Work;
     }
 }

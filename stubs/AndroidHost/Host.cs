@@ -286,6 +286,21 @@ namespace AndroidHost
         public static void FollowVerificationLink(string address) => Firebase.Auth.FirebaseAuth.Instance.MarkVerified(address);
 
         /// <summary>
+        /// How long Firebase takes to send a new ID token over the network.
+        /// </summary>
+        public static TimeSpan IdTokenRefreshTime { get; set; } = TimeSpan.Zero;
+
+        /// <summary>
+        /// How long an ID token lives after Firebase issued it.
+        /// </summary>
+        public static TimeSpan IdTokenLifetime { get; set; } = TimeSpan.FromHours(1);
+
+        /// <summary>
+        /// Moves the signed-in user's sign-in that far into the past.
+        /// </summary>
+        public static void BackdateSignIn(TimeSpan age) => Firebase.Auth.FirebaseAuth.Instance.CurrentUser.BackdateSignIn(age);
+
+        /// <summary>
         /// What Firebase Analytics was told, a line each.
         /// </summary>
         public static List<string> AnalyticsLog { get; } = new List<string>();

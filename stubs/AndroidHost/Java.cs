@@ -63,5 +63,7 @@ namespace Java.IO
         }
 
         public FileDescriptor FD { get; }
+
+        public void Close() => FD.Stream.Dispose();
     }
 }

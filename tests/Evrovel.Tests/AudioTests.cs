@@ -58,6 +58,7 @@ namespace Evrovel.Tests
 
             Assert.Equal(4, changes);
             Assert.Equal(RecordingStatus.Initialized, recorder.RecordingState);
+            Assert.False(MainActivity.Instance.Window.Attributes.Flags.HasFlag(WindowManagerFlags.KeepScreenOn));
             // The app records at the player's rate; the pause writes nothing.
             var recordedSeconds = (firstSpan.Elapsed + secondSpan.Elapsed).TotalSeconds;
             Assert.InRange(new FileInfo(path).Length, 2800, (long)(MediaPlayer.BytesPerSecond * recordedSeconds) + OneBuffer);
@@ -101,6 +102,8 @@ namespace Evrovel.Tests
             seeked.Stop();
             Assert.InRange(player.Position, 201, Math.Min(player.Length - 1, 200 + seeked.ElapsedMilliseconds));
             await player.Stop();
+            await player.Play();
+            Assert.True(player.IsPlaying);
             await player.Unload();
             Assert.Null(player.PlayingAudioFilePath);
             Assert.Equal(0, player.Length);

@@ -43,6 +43,23 @@ namespace Evrovel.Tests
             Assert.True(await identity.IsEmailVerified());
             Assert.True(identity.ResendVerificationEmail().Success);
 
+            // Signed in days ago, on a slow network, with tokens that expire as they are issued:
+            // each token is waited for, and none is kept past its own lifetime.
+            Host.BackdateSignIn(TimeSpan.FromDays(2));
+            Host.IdTokenRefreshTime = TimeSpan.FromMilliseconds(400);
+            Host.IdTokenLifetime = TimeSpan.Zero;
+            try
+            {
+                var expiring = await identity.GetCurrentUserIDToken();
+                Assert.NotEmpty(expiring);
+                Assert.NotEqual(expiring, await identity.GetCurrentUserIDToken());
+            }
+            finally
+            {
+                Host.IdTokenRefreshTime = TimeSpan.Zero;
+                Host.IdTokenLifetime = TimeSpan.FromHours(1);
+            }
+
             var token = await identity.GetCurrentUserIDToken();
             Assert.NotEmpty(token);
             Assert.Equal(token, await identity.GetCurrentUserIDToken());

@@ -34,6 +34,8 @@ namespace Evrovel.Droid.AndroidImpl
                 using (var ms = new MemoryStream())
                 {
                     resizedImage.Compress(Bitmap.CompressFormat.Jpeg, 100, ms);
+                    resizedImage.Recycle();
+                    originalImage.Recycle();
                     return ms.ToArray();
                 }
             }

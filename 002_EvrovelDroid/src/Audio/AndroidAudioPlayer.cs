@@ -21,6 +21,7 @@ namespace Evrovel.Droid.Audio
         private readonly System.Threading.Timer _timer;
 
         private MediaPlayer _player;
+        private Java.IO.FileInputStream _inStream;
 
         public string PlayingAudioFilePath { get; private set; }
 
@@ -74,9 +75,9 @@ namespace Evrovel.Droid.Audio
                     {
                         _player = new MediaPlayer();
                         // The player reads through the stream's file descriptor, so the stream has
-                        // to stay open while the player uses it.
-                        var inStream = new Java.IO.FileInputStream(new Java.IO.File(audioFilePath));
-                        _player.SetDataSource(inStream.FD);
+                        // to stay open while the player uses it; Unload closes it.
+                        _inStream = new Java.IO.FileInputStream(new Java.IO.File(audioFilePath));
+                        _player.SetDataSource(_inStream.FD);
                         _player.Error += OnPlayerError;
                         _player.Completion += OnPlayerCompletion;
                         // Synchronous Prepare blocks the main thread until the file is ready.
@@ -140,6 +141,8 @@ namespace Evrovel.Droid.Audio
                         }
                         _player?.Release();
                         _player = null;
+                        _inStream?.Close();
+                        _inStream = null;
                     }
                 }
 
@@ -183,6 +186,8 @@ namespace Evrovel.Droid.Audio
             {
                 _timer.Change(-1, -1);
                 _player?.Stop();
+                // A stopped player has to be prepared again before the next Play.
+                _player?.Prepare();
                 PlayingStateChanged?.Invoke(this, EventArgs.Empty);
             });
         }

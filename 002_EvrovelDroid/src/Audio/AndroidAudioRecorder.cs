@@ -133,6 +133,7 @@ namespace Evrovel.Droid.Audio
                 {
                     // MediaRecorder requires this order: source, then output format, then encoder
                     // and file, then Prepare and Start.
+                    _recorder?.Release();
                     _recorder = new MediaRecorder();
                     _recorder.SetAudioSamplingRate(22050);
                     _recorder.SetAudioEncodingBitRate(32000);
@@ -149,8 +150,7 @@ namespace Evrovel.Droid.Audio
                     _startTime = DateTime.Now;
                     StartTimer();
 
-                    // Keeps the display awake for the whole recording; Stop sets a different flag
-                    // rather than clearing this one.
+                    // Keeps the display awake for the whole recording; Stop clears it.
                     MainActivity.Instance.Window.SetFlags(Android.Views.WindowManagerFlags.KeepScreenOn, Android.Views.WindowManagerFlags.KeepScreenOn);
                     RecordingStateChanged?.Invoke(this, EventArgs.Empty);
 
@@ -261,7 +261,7 @@ namespace Evrovel.Droid.Audio
                 finally
                 {
                     _recorder?.Reset();
-                    MainActivity.Instance.Window.SetFlags(Android.Views.WindowManagerFlags.AllowLockWhileScreenOn, Android.Views.WindowManagerFlags.AllowLockWhileScreenOn);
+                    MainActivity.Instance.Window.ClearFlags(Android.Views.WindowManagerFlags.KeepScreenOn);
                 }
 
                 RecordingStateChanged?.Invoke(this, EventArgs.Empty);

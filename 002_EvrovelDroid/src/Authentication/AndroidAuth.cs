@@ -4,6 +4,7 @@ using System.Net;
 using System.Threading.Tasks;
 using Android.App;
 using Android.Content;
+using Android.Gms.Extensions;
 using Android.OS;
 using Android.Runtime;
 using Android.Widget;
@@ -44,8 +45,7 @@ namespace Evrovel.Droid.Authentication
                 try
                 {
                     var task = user.GetIdToken(false);
-                    await Task.Delay(250);
-                    authResult = (GetTokenResult) task.Result;
+                    authResult = await task.AsAsync<GetTokenResult>();
 
                     if (authResult == null)
                     {
@@ -71,7 +71,7 @@ namespace Evrovel.Droid.Authentication
                     return string.Empty;
                 }
 
-                _tokenExpiration = expiration + TimeSpan.FromSeconds(authResult.ExpirationTimestamp - authResult.AuthTimestamp);
+                _tokenExpiration = expiration + TimeSpan.FromSeconds(authResult.ExpirationTimestamp - authResult.IssuedAtTimestamp);
                 _token = authResult.Token;
             }
 
