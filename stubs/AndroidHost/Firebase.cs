@@ -290,7 +290,7 @@ namespace Firebase.Analytics
 namespace Android.Gms.Tasks
 {
     /// <summary>
-    /// Work that Play services finish later: Result throws until it is complete.
+    /// Work that Play services finish later.
     /// </summary>
     public class Task : Java.Lang.Object
     {
@@ -300,8 +300,6 @@ namespace Android.Gms.Tasks
         }
 
         internal System.Threading.Tasks.Task<Java.Lang.Object> Work { get; }
-
-        public Java.Lang.Object Result => Work.IsCompleted ? Work.Result : throw new Java.Lang.IllegalStateException("Task is not yet complete");
     }
 }
 
