@@ -3,6 +3,7 @@ using Evrovel.Framework;
 using System;
 using System.Diagnostics.Contracts;
 using System.IO;
+using System.Threading;
 using System.Threading.Tasks;
 using Xamarin.Essentials;
 
@@ -122,7 +123,7 @@ namespace Evrovel.Droid.Audio
                     try
                     {
                         PlayingAudioFilePath = null;
-                        _timer.Change(-1, -1);
+                        _timer.Change(Timeout.Infinite, Timeout.Infinite);
                         _player?.Stop();
                     }
                     catch (Exception e)
@@ -174,7 +175,7 @@ namespace Evrovel.Droid.Audio
         {
             return MainThread.InvokeOnMainThreadAsync(() =>
             {
-                _timer.Change(-1, -1);
+                _timer.Change(Timeout.Infinite, Timeout.Infinite);
                 _player?.Pause();
                 PlayingStateChanged?.Invoke(this, EventArgs.Empty);
             });
@@ -184,7 +185,7 @@ namespace Evrovel.Droid.Audio
         {
             return MainThread.InvokeOnMainThreadAsync(() =>
             {
-                _timer.Change(-1, -1);
+                _timer.Change(Timeout.Infinite, Timeout.Infinite);
                 _player?.Stop();
                 // A stopped player has to be prepared again before the next Play.
                 _player?.Prepare();
@@ -203,7 +204,7 @@ namespace Evrovel.Droid.Audio
 
         private void OnPlayerCompletion(object sender, EventArgs e)
         {
-            _timer.Change(-1, -1);
+            _timer.Change(Timeout.Infinite, Timeout.Infinite);
             // Rewinds at the end so the next Play starts from the beginning.
             _player.SeekTo(0);
             PlayingStateChanged?.Invoke(this, EventArgs.Empty);

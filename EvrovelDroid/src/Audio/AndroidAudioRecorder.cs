@@ -2,6 +2,7 @@ using Android.Media;
 using Evrovel.Framework;
 using System;
 using System.IO;
+using System.Threading;
 using System.Threading.Tasks;
 using Xamarin.Essentials;
 
@@ -17,7 +18,7 @@ namespace Evrovel.Droid.Audio
         /// Request code passed to the activity; results with any other code are ignored by this
         /// recorder.
         /// </summary>
-        public const int MicrophonePermssion = 1445;
+        public const int MicrophonePermission = 1445;
 
         private readonly System.Threading.Timer _timer;
 
@@ -75,7 +76,7 @@ namespace Evrovel.Droid.Audio
                     // completes whichever one is current.
                     _microphonePermissionCompletionSource = new TaskCompletionSource<bool>();
                     activity.RequestPermissions(new[] { Android.Manifest.Permission.RecordAudio },
-                        MicrophonePermssion);
+                        MicrophonePermission);
 
                     _microphoneAccessGranted = await _microphonePermissionCompletionSource.Task;
                 }
@@ -85,7 +86,7 @@ namespace Evrovel.Droid.Audio
 
         void IRequirePermissions.OnRequestPermissionsResult(int requestCode, string[] permissions, [Android.Runtime.GeneratedEnum] Android.Content.PM.Permission[] grantResults)
         {
-            if (requestCode == MicrophonePermssion)
+            if (requestCode == MicrophonePermission)
             {
 
                 // An empty result array, which Android gives when the request is interrupted,
@@ -216,7 +217,7 @@ namespace Evrovel.Droid.Audio
                 }
 
                 RecordingState = RecordingStatus.Paused;
-                _timer.Change(-1, -1);
+                _timer.Change(Timeout.Infinite, Timeout.Infinite);
                 _recorder?.Pause();
                 // Banks the segment that just ended before clearing the start time.
                 _additionalDuration += (DateTime.Now - _startTime.Value);
@@ -247,7 +248,7 @@ namespace Evrovel.Droid.Audio
                 PeakPower = 0;
                 try
                 {
-                    _timer.Change(-1, -1);
+                    _timer.Change(Timeout.Infinite, Timeout.Infinite);
                     // MediaRecorder.Stop throws when nothing was captured; the catch logs it and
                     // Reset still runs.
                     _recorder?.Stop();
