@@ -25,7 +25,7 @@ namespace Evrovel.Droid
             // whichever one is current.
             _pickImageTaskCompletionSource = new TaskCompletionSource<Stream>();
 
-            ((Activity)MainActivity.Instance).StartActivityForResult(
+            MainActivity.Instance.StartActivityForResult(
                 Intent.CreateChooser(imageIntent, "Select Picture"),
                 PickImageIdentifier);
 

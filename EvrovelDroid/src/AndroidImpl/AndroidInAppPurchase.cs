@@ -13,8 +13,7 @@ namespace Evrovel.Droid.AndroidImpl
                 throw new ArgumentNullException(nameof(androidPurchase));
             }
 
-            var epochInMs = new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
-            TransactionDateUtc = epochInMs + TimeSpan.FromMilliseconds(androidPurchase.PurchaseTime);
+            TransactionDateUtc = DateTime.UnixEpoch + TimeSpan.FromMilliseconds(androidPurchase.PurchaseTime);
             TransactionId = androidPurchase.OrderId;
             ProductId = androidPurchase.Sku;
             AutoRenewing = androidPurchase.IsAutoRenewing;
@@ -23,8 +22,7 @@ namespace Evrovel.Droid.AndroidImpl
 
         public void Update(Purchase androidPurchase)
         {
-            var epochInMs = new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
-            var transactionDate = epochInMs + TimeSpan.FromMilliseconds(androidPurchase.PurchaseTime);
+            var transactionDate = DateTime.UnixEpoch + TimeSpan.FromMilliseconds(androidPurchase.PurchaseTime);
             if (TransactionDateUtc < transactionDate)
             {
                 TransactionDateUtc = transactionDate;

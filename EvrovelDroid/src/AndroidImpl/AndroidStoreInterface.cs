@@ -72,7 +72,7 @@ namespace Evrovel.Droid.AndroidImpl
                 };
             }
 
-            var type = ((AndroidInAppBillingProduct)sku).SkuDetails;
+            var skuDetails = ((AndroidInAppBillingProduct)sku).SkuDetails;
 
             var mainActivity = MainActivity.Instance;
 
@@ -97,7 +97,7 @@ namespace Evrovel.Droid.AndroidImpl
             try
             {
                 var billingFlowParams = BillingFlowParams.NewBuilder()
-                    .SetSkuDetails(type)
+                    .SetSkuDetails(skuDetails)
                     .Build();
                 billingResult = billingClient.LaunchBillingFlow(mainActivity, billingFlowParams);
                 if (billingResult.ResponseCode == BillingResponseCode.Ok)
@@ -268,8 +268,7 @@ namespace Evrovel.Droid.AndroidImpl
                             case PurchaseState.Purchased:
                                 if (!androidPurchase.IsAcknowledged)
                                 {
-                                    var finalResult = await AcknowledgePurchase(billingClient, androidPurchase);
-                                    result = finalResult;
+                                    result = await AcknowledgePurchase(billingClient, androidPurchase);
                                 }
 
                                 var transactions = _purchaseHistory.Where(p => p.ProductId == androidPurchase.Sku && p.TransactionId == androidPurchase.OrderId).ToList();

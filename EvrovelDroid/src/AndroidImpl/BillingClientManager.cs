@@ -1,5 +1,4 @@
 using Android.BillingClient.Api;
-using Android.Content;
 using Evrovel.Framework;
 using System;
 using System.Threading.Tasks;
@@ -31,8 +30,7 @@ namespace Evrovel.Droid.AndroidImpl
 
                 _connectTask = new TaskCompletionSource<BillingResult>();
 
-                var context = (Context)MainActivity.Instance;
-                _billingClient = BillingClient.NewBuilder(context)
+                _billingClient = BillingClient.NewBuilder(MainActivity.Instance)
                     .EnablePendingPurchases() // required or app will crash
                     .SetListener(_purchasesUpdatedListener)
                     .Build();

@@ -82,13 +82,12 @@ namespace Evrovel.Droid.Authentication
         {
             get
             {
-                var currentUser = FirebaseAuth.Instance;
-                if (currentUser == null) return null;
-                var user = currentUser.CurrentUser;
+                var auth = FirebaseAuth.Instance;
+                if (auth == null) return null;
+                var user = auth.CurrentUser;
                 if (user == null) return null;
                 var provider = user.ProviderData.FirstOrDefault();
-                var id = provider?.ProviderId;
-                return id;
+                return provider?.ProviderId;
             }
         }
 
