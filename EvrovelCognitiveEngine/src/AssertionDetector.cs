@@ -19,13 +19,12 @@ namespace Evrovel.CognitiveEngine
             // Each processor type needs a public parameterless constructor, or
             // Activator.CreateInstance throws here and the detector is never built.
             var factoryProcessorType = typeof(IFactoryProcessor);
-            foreach (var processor in AppDomain.CurrentDomain
+            foreach (var processorType in AppDomain.CurrentDomain
                 .GetAssemblies()
                 .SelectMany(s => s.GetTypes())
                 .Where(p => factoryProcessorType.IsAssignableFrom(p) && !p.IsAbstract))
             {
-                var instance = (IFactoryProcessor) Activator.CreateInstance(processor);
-                _processors.Add(instance);
+                _processors.Add((IFactoryProcessor) Activator.CreateInstance(processorType));
             }
         }
 

@@ -38,17 +38,17 @@ namespace Evrovel.CognitiveEngine
             var knownEntityType = typeof(KnownEntity);
             // Maps each EntityTypeAttribute value to the KnownEntity subclass that carries it. Two
             // classes that claim the same type make Add throw in the constructor.
-            foreach (var detector in AppDomain.CurrentDomain
+            foreach (var entityClass in AppDomain.CurrentDomain
                     .GetAssemblies()
                     .SelectMany(s => s.GetTypes())
                     .Where(p => knownEntityType.IsAssignableFrom(p) && !p.IsAbstract))
             {
-                foreach (var type in detector.GetCustomAttributes(typeof(EntityTypeAttribute), true)
+                foreach (var type in entityClass.GetCustomAttributes(typeof(EntityTypeAttribute), true)
                         .OfType<EntityTypeAttribute>()
                         .Select(t => t.EntityType)
                         .ToList())
                 {
-                    _entityTypes.Add(type, detector);
+                    _entityTypes.Add(type, entityClass);
                 }
             }
         }

@@ -57,8 +57,7 @@ namespace Evrovel.CognitiveEngine.RawData
 
                 if (response.IsSuccessStatusCode)
                 {
-                    var value = await response.Content.ReadAsStringAsync();
-                    return value;
+                    return await response.Content.ReadAsStringAsync();
                 }
                 else
                 {
